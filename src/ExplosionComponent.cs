@@ -1,0 +1,7 @@
+using Entitas;
+
+/// <summary>
+/// Flag component. Adding it triggers OnPieceExplosion in ViewController.
+/// </summary>
+[Core]
+public class ExplosionComponent : IComponent { }

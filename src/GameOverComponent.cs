@@ -1,0 +1,7 @@
+using UnityEngine;
+using Entitas.CodeGenerator;
+
+[Core, SingleEntity]
+public class GameOverComponent : Entitas.IComponent
+{
+}

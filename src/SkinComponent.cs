@@ -1,0 +1,6 @@
+using UnityEngine;
+
+[Core]
+public class SkinComponent : Entitas.IComponent
+{
+}

@@ -1,0 +1,7 @@
+using UnityEngine;
+using Entitas.CodeGenerator;
+
+[Ui, Core]
+public class TriggerHighScoreComponent : Entitas.IComponent
+{
+}
