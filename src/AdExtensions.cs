@@ -1,4 +1,3 @@
-using BrataRen.Framework.Core;
 using BrataRen.Framework.Services.Advertising;
 
 public static class AdExtensions

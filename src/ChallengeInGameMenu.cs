@@ -4,9 +4,7 @@ using UnityEngine;
 using UnityEngine.UI;
 using Entitas;
 using BrataRen.Framework.Services;
-using MUtil;
 using MenuSystem;
-using MoPubInternal.ThirdParty.MiniJSON;
 
 /// <summary>
 /// In-game HUD for a challenge level showing stars, distance, result text and pause.

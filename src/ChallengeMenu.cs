@@ -5,9 +5,7 @@ using MenuSystem;
 using UnityEngine;
 using UnityEngine.UI;
 using UnityEngine.Events;
-using DG.Tweening;
 
-using sixpuzzle;
 
 public class ChallengeMenu : Menu
 {

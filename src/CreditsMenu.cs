@@ -3,9 +3,7 @@ using MenuSystem;
 using UnityEngine;
 using UnityEngine.UI;
 using UnityEngine.Events;
-using DG.Tweening;
 
-using sixpuzzle;
 
 public class CreditsMenu : Menu
 {

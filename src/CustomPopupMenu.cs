@@ -3,9 +3,7 @@ using MenuSystem;
 using UnityEngine;
 using UnityEngine.UI;
 using UnityEngine.Events;
-using DG.Tweening;
 
-using sixpuzzle;
 
 public class CustomPopupMenu : Menu
 {
@@ -41,5 +39,6 @@ public class CustomPopupMenu : Menu
 
 	internal override void Present(Action onComplete)
 	{
+		onComplete();
 	}
 }

@@ -2,7 +2,6 @@ using BrataRen.Framework.Services.GameService;
 using UnityEngine;
 using UnityEngine.SocialPlatforms;
 using GooglePlayGames;
-using GooglePlayGames.OurUtils;
 
 public class GooglePlayServicesProvider : GameServiceProvider
 {

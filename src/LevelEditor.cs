@@ -23,6 +23,8 @@ public class LevelEditor : MonoBehaviour
 
   public bool isGravity;
 
+  public string levelFilePath = "level.json";
+
   private float incValue;
 
   private static LevelEditor instance;
@@ -131,10 +133,18 @@ public class LevelEditor : MonoBehaviour
 
   private void LoadLevelFromFile()
   {
+    if (Input.GetKeyDown(KeyCode.L))
+    {
+      LoadLevel(System.IO.File.ReadAllText(levelFilePath));
+    }
   }
 
   private void SaveLevelToFile()
   {
+    if (Input.GetKeyDown(KeyCode.S))
+    {
+      System.IO.File.WriteAllText(levelFilePath, SaveLevelData());
+    }
   }
 
   private void GravityControl()
@@ -252,7 +262,19 @@ public class LevelEditor : MonoBehaviour
 
   public string SaveLevelData()
   {
-    string jsonStr = string.Empty;
+    LevelData data = new LevelData();
+    data.pieces = new List<PieceData>();
+    for (int i = 0; i < pieces.Count; i++)
+    {
+      PieceData pieceData = new PieceData();
+      pieceData.pieceID = pieces[i].PieceId;
+      pieceData.pieceType = pieces[i].PieceType;
+      pieceData.position = new CustomVector3(pieces[i].transform.position);
+      pieceData.scale = new CustomVector3(pieces[i].transform.localScale);
+      pieceData.eulerAngles = new CustomVector3(pieces[i].transform.localEulerAngles);
+      data.pieces.Add(pieceData);
+    }
+    string jsonStr = JsonConvert.SerializeObject(data);
     Debug.Log(jsonStr);
     return jsonStr;
   }

@@ -4,7 +4,6 @@ using System.Linq;
 using Entitas;
 using BrataRen.Framework.Bridge;
 using BrataRen.Framework.Services.Database;
-using BrataRen.Framework.Services.Http;
 using BrataRen.Framework.Services.Settings;
 using BrataRen.Framework.Services.StoreSystem;
 using MenuSystem;
@@ -33,7 +32,6 @@ public class MainMenu : Menu
     public Text ScoreText;
     public Text StarText;
     public ToggleSprites SoundSprites;
-    public ISettings<SettingsType> _settings;
     public LoadingCircle LoadingCircle;
     public GameObject StarContainer;
     public GameObject FloatingTextController;

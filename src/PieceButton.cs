@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using BrataRen.Framework.Bridge;
-using BrataRen.Framework.Core;
 using UnityEngine;
 using UnityEngine.EventSystems;
 

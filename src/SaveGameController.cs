@@ -113,7 +113,7 @@ public class SaveGameController : MonoBehaviour {
                 // The run is saved only while the target stays within the camera follow threshold
                 // horizontally; otherwise it counts as over and the save is removed.
                 if (System.Math.Abs(Pools.core.targetEntity.view.transform.position.x) < GameConfig.CAMERA_FOLLOW_THRESHOLD) {
-                    GameServices.GetSaveGameManager().SaveGame(GetGameData(), saveSilent: true);
+                    GameServices.GetSaveGameManager().SaveGame(GetGameData(), flush: true);
                 }
                 else {
                     GameServices.GetSaveGameManager().DeleteSavedGame();

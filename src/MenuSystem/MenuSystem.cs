@@ -119,7 +119,10 @@ namespace MenuSystem
 
         public void PopToRoot()
         {
-
+            while (activeMenu != rootMenu && activeMenu.presentingMenu != null)
+            {
+                Pop();
+            }
         }
 
         public Menu PresentMenu(MenuType type)

@@ -3,7 +3,7 @@ using System.Collections.Generic;
 using UnityEngine;
 using Newtonsoft.Json;
 using System.Text;
-using Assets.Scripts.Framework.SceneAttach;
+using BrataRen.Framework.SceneAttach;
 
 namespace BrataRen.Framework.Verification
 {
@@ -14,7 +14,7 @@ namespace BrataRen.Framework.Verification
     public class AppStoreVerifier : IVerifier
     {
         private const string sdkVersion = "1.0.0";
-        private const string apiUrl = "https://verification-service.example/ios";
+        public static string apiUrl = "https://verification-service.example/ios";
         private const float timeout = 5.0f;
 
         private delegate void RequestHandler(bool isSuccessfull, string responseText, VerificationErrorType clientError);

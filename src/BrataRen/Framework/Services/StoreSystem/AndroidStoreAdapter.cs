@@ -3,7 +3,6 @@ using UnityEngine;
 using Prime31;
 using System.Collections.Generic;
 using System.Linq;
-using PaperPlaneTools;
 using BrataRen.Framework.Services;
 
 namespace BrataRen.Framework.Services.StoreSystem

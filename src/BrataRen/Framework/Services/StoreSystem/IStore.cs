@@ -3,11 +3,8 @@ using System.Collections.Generic;
 using System.Linq;
 using BrataRen.Framework.Services.UserService;
 using BrataRen.Framework.Services.Analytics;
-using Assets.Scripts.Framework.SceneAttach;
-using BrataRen.Framework.Services.Log;
-using BrataRen.Framework.Services.DataService;
+using BrataRen.Framework.SceneAttach;
 using BrataRen.Framework.Verification;
-using ILogger = BrataRen.Framework.Services.Log.ILogger;
 
 namespace BrataRen.Framework.Services.StoreSystem
 {

@@ -5,7 +5,6 @@ using UnityEngine;
 using BrataRen.Framework.Services.Analytics;
 using BrataRen.Framework.Services.Database;
 using BrataRen.Framework.Services.UserService;
-using BrataRen.Framework.Services.Log;
 
 namespace BrataRen.Framework.Services.StoreSystem
 {

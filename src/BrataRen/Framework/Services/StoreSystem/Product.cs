@@ -5,6 +5,11 @@ namespace BrataRen.Framework.Services.StoreSystem
 {
     public struct Product : IComparable
     {
+        public static class ProductTypes
+        {
+            public const int NON_CONSUMABLE = 0;
+        }
+
         public int type;
         public string id;
         public int reward;

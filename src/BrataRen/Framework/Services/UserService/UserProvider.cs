@@ -1,5 +1,4 @@
 using BrataRen.Framework.Services.Database;
-using BrataRen.Framework.Services.Log;
 using System;
 using UnityEngine;
 

@@ -1,0 +1,8 @@
+namespace BrataRen.Framework.Services.HiScore
+{
+    public interface HighScoreService
+    {
+        void NewScore(int score);
+        int GetHighScore();
+    }
+}
