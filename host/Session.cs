@@ -52,7 +52,6 @@ namespace Host
             s.Startup = Capture(() =>
             {
                 Scenes.SpriteNames.Clear();
-                StandIn.PrefsPath = prefsPath;
                 StandIn.Reset();
                 StandIn.PrefsPath = prefsPath;
                 build();
@@ -75,6 +74,10 @@ namespace Host
             try
             {
                 action();
+            }
+            catch (Usage e)
+            {
+                Console.WriteLine(e.Message + " (type help)");
             }
             catch (Exception e)
             {
@@ -106,12 +109,48 @@ namespace Host
             }
         }
 
-        static float Num(string s) { return float.Parse(s, Inv); }
+        sealed class Usage : Exception
+        {
+            public Usage(string message) : base(message) { }
+        }
+
+        static float Num(string s)
+        {
+            float f;
+            if (!float.TryParse(s, NumberStyles.Float, Inv, out f))
+            {
+                throw new Usage("not a number: " + s);
+            }
+            return f;
+        }
+
+        static float[] Nums(string arg, int count)
+        {
+            var parts = arg.Split(new[] { ' ' }, StringSplitOptions.RemoveEmptyEntries);
+            if (parts.Length != count)
+            {
+                throw new Usage("expected " + count + " numbers: " + arg);
+            }
+            return parts.Select(Num).ToArray();
+        }
+
+        // Exceptions from the game's handlers are logged and play goes on, as in Unity.
+        static void Safely(Action action)
+        {
+            try
+            {
+                action();
+            }
+            catch (Exception e)
+            {
+                StandIn.Report(e);
+            }
+        }
 
         static Vector3 ScreenPoint(string arg)
         {
-            var xy = arg.Split(new[] { ' ' }, StringSplitOptions.RemoveEmptyEntries);
-            return Camera.main.WorldToScreenPoint(new Vector3(Num(xy[0]), Num(xy[1]), 0));
+            var xy = Nums(arg, 2);
+            return Camera.main.WorldToScreenPoint(new Vector3(xy[0], xy[1], 0));
         }
 
         void Run(string line)
@@ -151,7 +190,12 @@ namespace Host
                     Frames(2);
                     break;
                 case "key":
-                    StandIn.PressKey((KeyCode)Enum.Parse(typeof(KeyCode), arg, true));
+                    KeyCode key;
+                    if (!Enum.TryParse(arg, true, out key) || !Enum.IsDefined(typeof(KeyCode), key))
+                    {
+                        throw new Usage("unknown key: " + arg);
+                    }
+                    StandIn.PressKey(key);
                     Frames(Settle);
                     break;
                 case "scroll":
@@ -252,18 +296,21 @@ namespace Host
             }
             else
             {
-                b.onClick.Invoke();
+                Safely(b.onClick.Invoke);
             }
         }
 
         static void Point(string arg)
         {
-            var parts = arg.Split(' ');
-            int child = -1;
+            int sp = arg.LastIndexOf(' '), child;
             string name = arg;
-            if (parts.Length > 1 && int.TryParse(parts[parts.Length - 1], out child))
+            if (sp < 0 || !int.TryParse(arg.Substring(sp + 1), out child))
             {
-                name = arg.Substring(0, arg.LastIndexOf(' '));
+                child = -1;
+            }
+            else
+            {
+                name = arg.Substring(0, sp);
             }
             var go = Find(name);
             if (go == null)
@@ -286,14 +333,18 @@ namespace Host
             }
             foreach (var h in handlers)
             {
-                h.OnPointerDown(new PointerEventData(null));
+                Safely(() => h.OnPointerDown(new PointerEventData(null)));
             }
         }
 
         static void Scroll(string arg)
         {
             int sp = arg.LastIndexOf(' ');
-            var go = sp < 0 ? null : Find(arg.Substring(0, sp));
+            if (sp < 0)
+            {
+                throw new Usage("scroll NAME Y");
+            }
+            var go = Find(arg.Substring(0, sp));
             if (go == null)
             {
                 return;
@@ -309,14 +360,14 @@ namespace Host
 
         static void Push(string arg)
         {
-            var xy = arg.Split(new[] { ' ' }, StringSplitOptions.RemoveEmptyEntries);
+            var xy = Nums(arg, 2);
             var target = Pools.core.targetEntity;
             if (target == null || !target.hasView)
             {
                 Console.WriteLine("no target");
                 return;
             }
-            target.view.gameObject.GetComponent<Rigidbody2D>().velocity = new Vector2(Num(xy[0]), Num(xy[1]));
+            target.view.gameObject.GetComponent<Rigidbody2D>().velocity = new Vector2(xy[0], xy[1]);
         }
 
         // ---- look ----
@@ -473,7 +524,7 @@ namespace Host
                 {
                     var body = t.GetComponent<Rigidbody2D>();
                     line = "target " + V(pos) + " velocity " + V(body.velocity) + (body.isKinematic ? " held" : "")
-                        + " skin " + SpriteName(t.GetComponent<SpriteRenderer>().sprite);
+                        + " " + SpriteName(t.GetComponent<SpriteRenderer>().sprite);
                 }
                 else if (piece != null)
                 {
@@ -556,7 +607,7 @@ namespace Host
             var games = GooglePlayGames.PlayGamesPlatform.StandInScores.Select(p => p.Key + "=" + p.Value)
                 .Concat(GooglePlayGames.PlayGamesPlatform.StandInAchievements.Select(p => p.Key + "=" + p.Value.ToString("0.#", Inv)));
             o.AppendLine("android calls: " + Fresh("android", AndroidJavaObject.StandInCalls));
-            o.AppendLine("game service: signed in " + (Social.localUser != null && Social.localUser.authenticated ? "yes" : "no") + "; " + string.Join(", ", games));
+            o.AppendLine("game service: signed in " + (Social.localUser != null && Social.localUser.authenticated ? "yes" : "no") + string.Concat(games.Select(g => ", " + g)));
         }
 
         string Fresh(string key, IList list)

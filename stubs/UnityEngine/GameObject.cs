@@ -45,6 +45,11 @@ namespace UnityEngine
             }
             bool was = activeInHierarchy;
             active = value;
+            if (!value && GetComponent<Rigidbody2D>() is Rigidbody2D body)
+            {
+                // A deactivated body leaves the simulation and comes back at rest.
+                body.velocity = Vector2.zero;
+            }
             StandIn.ActivityChanged(this, was);
         }
 
