@@ -122,7 +122,7 @@ public class ChallengeMenu : Menu
 	{
 		for (int i = startIndex; i < finishIndex; i++)
 		{
-			Button levelButton = buttonComponents[i].GetComponentInChildren<Button>();
+			Button levelButton = buttonComponents[i].GetComponentInChildren<Button>(true);
 			// Pooled buttons are reused for other levels, so their old OpenLevel closures must be
 			// cleared before returning them.
 			levelButton.onClick.RemoveAllListeners();
@@ -385,9 +385,9 @@ public class ChallengeMenu : Menu
 	#region LEVEL RATIO
 	private void SetRatioText()
 	{
-		var count = 0;
+		var count = challenges.challengeData.Count;
 		// The ratio is the index of the first saved level with fewer than 3 stars. If no such
-		// level is found, it stays 0.
+		// level is found, every level counts.
 		for (int i = 0; i < savedChallengeData.data.Count; i++)
 		{
 			if (savedChallengeData.data.ContainsKey("challenge" + challenges.challengeData[i].id) == true)

@@ -156,10 +156,9 @@ public class DailyChallengeManager : IProvider
         //Set new Daily challenges
         TimeSpan _Duration = new TimeSpan(0, 0, Configuration.DefaultConfiguration.daily_duration);
         DailyChallengeState state = new DailyChallengeState(DateTime.UtcNow, _Duration);
-        ActivateDailyChallenge(state);
-
-        // Init runs after activation so the new challenges exist once the state is persisted.
+        // Init runs before activation so the new challenges exist when the listeners hear of them.
         Init();
+        ActivateDailyChallenge(state);
     }
 
     public void Destroy()
