@@ -1,16 +1,9 @@
 using System;
-using System.Collections.Concurrent;
-using System.Collections.Generic;
 using System.IO;
 using System.Linq;
-using System.Net;
-using System.Net.Sockets;
-using System.Threading;
-using System.Threading.Tasks;
 using Entitas;
 using Host;
 using MenuSystem;
-using Newtonsoft.Json.Linq;
 using UnityEngine;
 using Xunit;
 using Played = DarkTonic.MasterAudio.MasterAudio;
@@ -31,8 +24,6 @@ namespace Game.Tests
             }
             return Play.Game(path);
         }
-
-        public static MenuType Menu() { return Main.GetInstance().menuManager.activeMenu.type; }
 
         public static Entity[] Pieces(bool clickable = false)
         {
@@ -68,56 +59,6 @@ namespace Game.Tests
         public static int Stored(string key) { return GameServices.GetDB().GetInt(key, -1); }
     }
 
-    /// <summary>The analytics server: a loopback listener that GA posts its JSON events to.</summary>
-    sealed class GaServer : IDisposable
-    {
-        readonly HttpListener http = new HttpListener();
-        readonly ConcurrentQueue<JObject> posts = new ConcurrentQueue<JObject>();
-        readonly string old = GA.config.AnalyticsEndpoint;
-
-        public GaServer()
-        {
-            var probe = new TcpListener(IPAddress.Loopback, 0);
-            probe.Start();
-            string url = "http://127.0.0.1:" + ((IPEndPoint)probe.LocalEndpoint).Port + "/";
-            probe.Stop();
-            http.Prefixes.Add(url);
-            http.Start();
-            GA.config.AnalyticsEndpoint = url;
-            Task.Run(async () =>
-            {
-                try
-                {
-                    while (true)
-                    {
-                        var c = await http.GetContextAsync();
-                        using (var r = new StreamReader(c.Request.InputStream))
-                        {
-                            posts.Enqueue(JObject.Parse(r.ReadToEnd()));
-                        }
-                        c.Response.Close();
-                    }
-                }
-                catch (Exception)
-                {
-                }
-            });
-        }
-
-        public List<JToken> Events(string type, int atLeast = 1)
-        {
-            List<JToken> found = null;
-            SpinWait.SpinUntil(() => (found = posts.Where(p => (string)p["event_type"] == type).Select(p => p["parameters"]).ToList()).Count >= atLeast, 5000);
-            return found;
-        }
-
-        public void Dispose()
-        {
-            GA.config.AnalyticsEndpoint = old;
-            http.Close();
-        }
-    }
-
     /// <summary>The endless jobs, one test each, played through the host's game scene.</summary>
     public class EndlessGameTests
     {
@@ -127,7 +68,7 @@ namespace Game.Tests
             var s = Endless.Game("\"star\":\"7\",\"highscore\":\"40\",\"temp_score\":\"15\"");
             var look = s.Do("look");
             Assert.True(GameServices.isInitialized);
-            Assert.Equal(MenuType.Main, Endless.Menu());
+            Assert.Equal(MenuType.Main, SceneAccess.Active);
             Assert.Contains("texts: HighScoreText \"40\", ScoreText \"15\", StarText \"7\"", look);
             Assert.False(GameServices.GetDB().GetBool("GPGSInitialAuth", true));
             Assert.Equal(3, GameServices.GetDailyChallengeManager().GetDailyChallenge().challengeData.Count);
@@ -139,7 +80,7 @@ namespace Game.Tests
         {
             var s = Endless.Game();
             s.Do("click PlayButton");
-            Assert.Equal(MenuType.InGame, Endless.Menu());
+            Assert.Equal(MenuType.InGame, SceneAccess.Active);
             Assert.True(Pools.core.targetEntity.hasView);
             Assert.Equal(3, Pools.core.gameState.data.numberOfLoadedLevels);
             var board = Endless.Pieces();
@@ -237,10 +178,10 @@ namespace Game.Tests
             {
                 Assert.Equal(1, Time.timeScale);
                 s.Do(open);
-                Assert.Equal(MenuType.Pause, Endless.Menu());
+                Assert.Equal(MenuType.Pause, SceneAccess.Active);
                 Assert.Equal(0, Time.timeScale);
                 s.Do("click ResumeButton");
-                Assert.Equal(MenuType.InGame, Endless.Menu());
+                Assert.Equal(MenuType.InGame, SceneAccess.Active);
             }
             s.Do("click PauseButton");
             var y = Endless.At(Pools.core.targetEntity).y;
@@ -253,13 +194,13 @@ namespace Game.Tests
             Assert.Contains("SoundButton [sound off]", s.Do("look"));
 
             s.Do("click AboutUsButton");
-            Assert.Equal(MenuType.Credits, Endless.Menu());
+            Assert.Equal(MenuType.Credits, SceneAccess.Active);
             var credits = Main.GetInstance().menuManager.activeMenu.GetComponent<CreditsMenu>().label.transform;
             float start = credits.localPosition.y;
             s.Do("wait 0.5");
             Assert.True(credits.localPosition.y > start);
             s.Do("click CloseButton");
-            Assert.Equal(MenuType.Pause, Endless.Menu());
+            Assert.Equal(MenuType.Pause, SceneAccess.Active);
             Play.NoExceptions();
         }
 
@@ -267,7 +208,7 @@ namespace Game.Tests
         public void SaveAndResume_HomeKeepsTheBoardUntilGameOver()
         {
             var s = Endless.Game(Endless.Veteran);
-            using (var ga = new GaServer())
+            using (var ga = new Loopback())
             {
                 s.Do("click PlayButton");
                 Endless.Tap(s, Endless.Top());
@@ -275,7 +216,7 @@ namespace Game.Tests
                 int index = Pools.core.gameState.data.gameIndex;
                 float y = Endless.At(Pools.core.targetEntity).y;
                 s.Do("click HomeButton");
-                Assert.Equal(MenuType.Main, Endless.Menu());
+                Assert.Equal(MenuType.Main, SceneAccess.Active);
                 Assert.NotNull(GameServices.GetSaveGameManager().LoadGame());
 
                 s.Do("click PlayButton");
@@ -300,7 +241,7 @@ namespace Game.Tests
             var s = Endless.Game(Endless.Veteran);
             GooglePlayGames.PlayGamesPlatform.StandInAllowSignIn = true;
             s.Do("click LeaderBoardButton");
-            using (var ga = new GaServer())
+            using (var ga = new Loopback())
             {
                 s.Do("click PlayButton");
                 Endless.Tap(s, Endless.Top());
@@ -319,11 +260,11 @@ namespace Game.Tests
                 Assert.True(Camera.main.GetComponent<UnityStandardAssets.ImageEffects.Grayscale>().effectAmount > 0);
 
                 s.Do("wait 3.6");
-                Assert.Equal(MenuType.Main, Endless.Menu());
+                Assert.Equal(MenuType.Main, SceneAccess.Active);
                 Assert.Equal(1, Endless.Sounds("END"));
                 Assert.True(Camera.main.GetComponent<UnityStandardAssets.ImageEffects.Grayscale>().StandInBlack);
                 Assert.Equal(new Vector3(0, 0, -10), Camera.main.transform.position);
-                var end = ga.Events("endgame").Single();
+                var end = ga.Events("endgame", 1).Single();
                 Assert.Equal("5", (string)end["score"]);
                 Assert.Equal(5, GooglePlayGames.PlayGamesPlatform.StandInScores.Values.Single());
                 Assert.Equal(100, GooglePlayGames.PlayGamesPlatform.StandInAchievements["achievement_star"]);

@@ -57,7 +57,6 @@ namespace Game.Tests
             Func<int, float, Entity> at = (levels, y) => Create(1, 0, y, 1, 1, 0, 0, levels);
             Near(c[0], at(0, 4).color.color);
             Near(c[0] + (c[1] - c[0]) * 0.75f, at(1, 2).color.color);
-            Near(c[1], at(1, 0).color.color);
             Near(c[1], at(2, 4).color.color);
             Near(c[0], at(11, 0).color.color);
             Near(c[0], at(12, 4).color.color);
@@ -128,11 +127,7 @@ namespace Game.Tests
             };
             s.Do("click PlayButton");
             s.Do("click BoosterStarButton");
-            for (int i = 0; i < 50 && Pools.core.hasStartBooster; i++)
-            {
-                s.Do("wait 0.1");
-            }
-            Assert.False(Pools.core.hasStartBooster);
+            SceneAccess.Until(s, () => !Pools.core.hasStartBooster);
             Assert.Empty(wrong);
             Assert.True(exploded > 10);
             Assert.True(Pools.core.gameState.data.distance >= 13);

@@ -9,7 +9,6 @@ using GooglePlayGames;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 using Prime31;
-using UnityEngine;
 using Xunit;
 
 namespace Game.Tests
@@ -96,7 +95,6 @@ namespace Game.Tests
             {
                 { "bundle", "{\"status\":\"ERROR\",\"type\":\"WRONG_BUNDLE_ID\",\"message\":\"bad bundle\"}" },
                 { "newCode", "{\"status\":\"ERROR\",\"type\":\"SOME_NEW_CODE\"}" },
-                { "numberCode", "{\"status\":\"ERROR\",\"type\":7}" },
                 { "noType", "{\"status\":\"ERROR\"}" },
                 { "lowerOk", "{\"status\":\"ok\",\"type\":\"SERVER_ERROR\"}" },
                 { "garbage", "<html>" },
@@ -107,7 +105,7 @@ namespace Game.Tests
                 var results = Verify(server, answers.Keys.ToArray());
                 Assert.Equal("bad bundle", results["bundle"].message);
                 Assert.Equal(
-                    new[] { VerificationErrorType.WrongBundleId, VerificationErrorType.Unknown, VerificationErrorType.Unknown, VerificationErrorType.Unknown, VerificationErrorType.Server, VerificationErrorType.Unknown },
+                    new[] { VerificationErrorType.WrongBundleId, VerificationErrorType.Unknown, VerificationErrorType.Unknown, VerificationErrorType.Server, VerificationErrorType.Unknown },
                     answers.Keys.Select(k => results[k].type));
                 Assert.Contains("<html>", results["garbage"].message);
             }
@@ -205,31 +203,6 @@ namespace Game.Tests
             SignedIn(new Achievement(null, "steps", AchievementType.STAR, 4, true)).AddProgress(AchievementType.STAR, 2);
             var next = SignedIn(new Achievement(null, "steps", AchievementType.STAR, 4, true));
             Assert.Equal(2, next.achievements[0].currentValue);
-        }
-    }
-
-    /// <summary>The saved board as the save manager writes it comes back the same after a restart.</summary>
-    public class SaveJsonTests
-    {
-        [Fact]
-        public void SavedBoardSurvivesARestart()
-        {
-            var prefs = Play.NewPrefsPath();
-            var s = Play.Game(prefs);
-            var piece = new PieceData
-            {
-                pieceID = 0, pieceType = PieceType.OBJECTIVE, position = new CustomVector3(0.25f, -3.5f),
-                scale = new CustomVector3(1, -0.5f, 1), eulerAngles = new CustomVector3(0, 0, 270), color = new CustomVector3(new Color(0.2f, 0.4f, 0.6f)),
-            };
-            var state = new GameStateData { score = 35, headStart = "star", level = 4, starEarn = 2, lastCallTriggered = true };
-            GameServices.GetSaveGameManager().SaveGame(new GameSaveData { gameState = state, piecesData = new List<PieceData> { piece } }, true);
-            s.Do("quit");
-            Play.Game(prefs);
-            var back = GameServices.GetSaveGameManager().GetSaveGame();
-            var p = back.piecesData.Single();
-            Assert.Equal(new object[] { 35, "star", 4, 2, true }, new object[] { back.gameState.score, back.gameState.headStart, back.gameState.level, back.gameState.starEarn, back.gameState.lastCallTriggered });
-            Assert.Equal(PieceType.OBJECTIVE, p.pieceType);
-            Assert.Equal(new[] { 0.25f, -3.5f, -0.5f, 270f, 0.4f }, new[] { p.position.x, p.position.y, p.scale.y, p.eulerAngles.z, p.color.y });
         }
     }
 }

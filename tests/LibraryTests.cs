@@ -1,100 +1,18 @@
 using System;
 using System.Collections.Generic;
-using System.Diagnostics;
-using System.IO;
 using System.Linq;
-using System.Net;
-using System.Net.Sockets;
-using System.Text;
-using System.Threading;
-using System.Threading.Tasks;
 using BrataRen.Framework.Services.ABTesting;
 using BrataRen.Framework.Services.Database;
 using BrataRen.Framework.Services.HiScore;
 using BrataRen.Framework.Services.StoreSystem;
 using BrataRen.Framework.Verification;
 using GooglePlayGames;
-using Newtonsoft.Json.Linq;
 using Prime31;
 using UnityEngine;
 using Xunit;
 
 namespace Game.Tests
 {
-    /// <summary>A loopback server that keeps every request body and answers by rule (status 0 leaves it unanswered); it also takes GA's events.</summary>
-    sealed class Loopback : IDisposable
-    {
-        readonly HttpListener listener = new HttpListener();
-        readonly Func<string, string, Tuple<int, string>> answer;
-        readonly List<Tuple<string, string>> posts = new List<Tuple<string, string>>();
-        readonly string gaEndpoint = GA.config.AnalyticsEndpoint;
-        public readonly string Url;
-
-        public Loopback(Func<string, string, Tuple<int, string>> answer)
-        {
-            this.answer = answer;
-            var probe = new TcpListener(IPAddress.Loopback, 0);
-            probe.Start();
-            Url = "http://127.0.0.1:" + ((IPEndPoint)probe.LocalEndpoint).Port;
-            probe.Stop();
-            listener.Prefixes.Add(Url + "/");
-            listener.Start();
-            GA.config.AnalyticsEndpoint = Url + "/ga";
-            Task.Run(Serve);
-        }
-
-        public static Tuple<int, string> Ok(string body) { return Tuple.Create(200, body); }
-
-        async Task Serve()
-        {
-            while (true)
-            {
-                HttpListenerContext c;
-                try { c = await listener.GetContextAsync(); }
-                catch (Exception) { return; }
-                string body = new StreamReader(c.Request.InputStream).ReadToEnd(), path = c.Request.Url.AbsolutePath;
-                lock (posts) { posts.Add(Tuple.Create(path, body)); }
-                var a = path == "/ga" ? Ok("{}") : answer(path, body);
-                if (a.Item1 != 0)
-                {
-                    c.Response.StatusCode = a.Item1;
-                    var bytes = Encoding.UTF8.GetBytes(a.Item2);
-                    c.Response.OutputStream.Write(bytes, 0, bytes.Length);
-                    c.Response.Close();
-                }
-            }
-        }
-
-        public List<JObject> Posted(string path)
-        {
-            lock (posts) { return posts.Where(p => p.Item1 == path).Select(p => JObject.Parse(p.Item2)).ToList(); }
-        }
-
-        /// <summary>The parameters of the GA events of this type received so far.</summary>
-        public List<JObject> Events(string type)
-        {
-            return Posted("/ga").Where(e => (string)e["event_type"] == type).Select(e => e["parameters"] as JObject ?? new JObject()).ToList();
-        }
-
-        /// <summary>Runs frames of the given length (0: no game time passes) until the condition holds.</summary>
-        public static void Until(Func<bool> done, float frame = 0)
-        {
-            var clock = Stopwatch.StartNew();
-            while (!done())
-            {
-                Assert.True(clock.Elapsed.TotalSeconds < 10, "gave up waiting");
-                StandIn.Frame(frame);
-                Thread.Sleep(1);
-            }
-        }
-
-        public void Dispose()
-        {
-            GA.config.AnalyticsEndpoint = gaEndpoint;
-            listener.Close();
-        }
-    }
-
     /// <summary>The library's services, called as their users call them, with the game's services running.</summary>
     public class LibraryTests
     {
@@ -190,7 +108,7 @@ namespace Game.Tests
             Assert.Equal(120, PlayGamesPlatform.StandInScores.Values.Single());
             Assert.Equal(120, Pools.ui.highScore.value);
             s.Do("wait 0.1");
-            Assert.Equal("120", StandIn.Roots.Select(r => r.GetComponentInChildren<MainMenu>()).First(m => m != null).HighScoreText.text);
+            Assert.Equal("120", SceneAccess.Menu<MainMenu>().HighScoreText.text);
             Assert.Equal(new[] { 120 }, heard);
         }
 

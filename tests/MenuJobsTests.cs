@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using BrataRen.Six.Util;
-using Host;
 using MenuSystem;
 using UnityEngine;
 using UnityEngine.UI;
@@ -10,45 +9,6 @@ using Xunit;
 
 namespace Game.Tests
 {
-    /// <summary>Reaches the host's menus; Returning starts a second run of a player who finished the tutorial, after `prepare` in the first.</summary>
-    static class SceneAccess
-    {
-        public static MenuManager Manager { get { return StandIn.Roots.Select(r => r.GetComponent<MenuManager>()).First(m => m != null); } }
-        public static MenuType Active { get { return Manager.activeMenu.type; } }
-        public static T Menu<T>() where T : Menu { return Manager.GetComponentsInChildren<T>(true)[0]; }
-        public static string[] Floating { get { return StandIn.Roots.SelectMany(r => r.GetComponentsInChildren<Text>(false)).Where(t => t.name == "FloatingText").Select(t => t.text).ToArray(); } }
-
-        public static Session Returning(Action prepare = null)
-        {
-            var path = Play.NewPrefsPath();
-            Play.Game(path);
-            GameServices.GetDB().SetBool(GameConfig.TUTORIAL_KEY, true, true);
-            prepare?.Invoke();
-            return Play.Game(path);
-        }
-
-        public static void Until(Session s, Func<bool> done, Action each = null)
-        {
-            for (int i = 0; i < 300 && !done(); i++)
-            {
-                s.Do("wait 0.1");
-                each?.Invoke();
-            }
-            Assert.True(done());
-        }
-
-        public static int Stars(Button b)
-        {
-            Color lit = new Color32(216, 156, 46, 255);
-            return b.transform.GetChild(2).GetComponentsInChildren<Image>(true).Count(i => i.color.Equals(lit));
-        }
-
-        public static Button Slot(GameObject grid, int i)
-        {
-            return grid.transform.GetChild(i).GetComponentInChildren<Button>();
-        }
-    }
-
     /// <summary>Jobs 9-12 and 16-18 through the host's game scene: challenges, daily challenges, skins, sharing, sound, back key.</summary>
     public class MenuJobsTests
     {
@@ -85,9 +45,10 @@ namespace Game.Tests
             var info = SceneAccess.Menu<ChallengeInGameMenu>().ChallengeInfoText;
             var shown = new List<string>();
             var stars = new List<int>();
+            Action note = () => { if (info.gameObject.activeSelf && !shown.Contains(info.text)) shown.Add(info.text); };
             SceneAccess.Until(s, () => SceneAccess.Active == MenuType.Challenge, () =>
             {
-                if (info.gameObject.activeSelf && !shown.Contains(info.text)) shown.Add(info.text);
+                note();
                 if (!stars.Contains(saved["challenge1"])) stars.Add(saved["challenge1"]);
             });
             Assert.Equal(new[] { 0, 1, 2, 3 }, stars);
@@ -97,7 +58,7 @@ namespace Game.Tests
 
             s.Do("click Button Component1");
             s.Do("push 12 0");
-            SceneAccess.Until(s, () => SceneAccess.Active == MenuType.Challenge, () => { if (info.gameObject.activeSelf && !shown.Contains(info.text)) shown.Add(info.text); });
+            SceneAccess.Until(s, () => SceneAccess.Active == MenuType.Challenge, note);
             Assert.Equal("Level Failed", shown.Last());
             Assert.Equal(0, saved["challenge2"]);
             Play.NoExceptions();
@@ -133,7 +94,7 @@ namespace Game.Tests
         public void SkinShop_BuysWithEnoughStarsSelectsOwnedAndDressesTheTarget()
         {
             var s = SceneAccess.Returning(() => GameServices.GetDB().SetInt(GameConfig.STAR_KEY, 60, true));
-            using (var ga = new GaSink())
+            using (var ga = new Loopback())
             {
                 var skins = GameServices.GetSkinManager();
                 s.Do("click SkinShopButton");
@@ -148,7 +109,8 @@ namespace Game.Tests
                 Assert.Equal(10, GameServices.GetDB().GetInt(GameConfig.STAR_KEY));
                 Assert.True(skins.GetSavedSkinData().savedData[1]);
                 Assert.Equal(1, GameServices.GetDB().GetInt(GameConfig.CURRENT_SKIN_KEY));
-                ga.Wait(j => (string)j["event_type"] == GameConfig.ANALYTICS__SKIN && (string)j["parameters"]["id"] == "1" && (string)j["parameters"]["price"] == "50");
+                var bought = ga.Events(GameConfig.ANALYTICS__SKIN, 1).Single();
+                Assert.Equal(new[] { "1", "50" }, new[] { (string)bought["id"], (string)bought["price"] });
 
                 s.Do("click Button Component0");
                 Assert.Contains("Skin selected", SceneAccess.Floating);

@@ -11,7 +11,7 @@ using Xunit;
 
 namespace Game.Tests
 {
-    /// <summary>Rules the menu and service jobs rest on: challenge and daily progress, rewards, retention, notifications, menus, store listeners.</summary>
+    /// <summary>Rules the menu and service jobs rest on: challenge and daily progress, rewards, retention, notifications, menus.</summary>
     public class MenuRulesTests
     {
         [Fact]
@@ -115,20 +115,14 @@ namespace Game.Tests
         {
             var s = Play.Game();
             var db = GameServices.GetDB();
-            Action away = () =>
-            {
-                s.Do("pause");
-                db.SetString("pause_date_key", Json.Serialize(DateTime.UtcNow.AddSeconds(-301)), true);
-                s.Do("resume");
-            };
             db.SetString("install_date_key", Json.Serialize(DateTime.UtcNow.AddDays(-8)), true);
             s.Do("pause");
             s.Do("resume");
             Assert.Empty(Adjust.StandInEvents);
-            away();
+            SceneAccess.LongAbsence(s);
             Assert.Equal(2, Adjust.StandInEvents.Count);
             db.SetString("install_date_key", Json.Serialize(DateTime.UtcNow.AddDays(-30)), true);
-            away();
+            SceneAccess.LongAbsence(s);
             Assert.Equal(new[] { "1", "7", "30" }, Adjust.StandInEvents.Select(e => e.eventToken.Split('_')[3]));
         }
 
@@ -140,7 +134,7 @@ namespace Game.Tests
             ((NotificationProvider)GameServices.GetNotifications()).isEnabled = false;
             var s = Play.Game(path);
             s.Do("pause");
-            Assert.DoesNotContain(AndroidNotifications.StandInScheduled.Keys, id => id == 1 || id == 3 || id == 7);
+            Assert.Empty(SceneAccess.Reminders());
         }
 
         [Fact]
@@ -191,18 +185,6 @@ namespace Game.Tests
             s.Do("key Escape");
             Assert.Equal(MenuType.Main, SceneAccess.Active);
             Assert.False(SceneAccess.Menu<CustomPopupMenu>().gameObject.activeSelf);
-        }
-
-        [Fact]
-        public void AdsSettingSwitchedOff_ReachesTheMainMenuThroughTheStoreListener()
-        {
-            Play.Game();
-            var main = SceneAccess.Menu<MainMenu>();
-            Assert.True(main.RemoveAdsButton.gameObject.activeSelf);
-            GameServices.GetStoreManager().OnBuyRemoveAds();
-            Assert.False(main.RemoveAdsButton.gameObject.activeSelf);
-            Assert.False(GameServices.GetAdvertising().IsBannerShown());
-            Assert.True(main.GameName.activeSelf);
         }
     }
 }

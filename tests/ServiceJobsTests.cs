@@ -1,83 +1,16 @@
 using System;
-using System.Collections.Concurrent;
-using System.IO;
 using System.Linq;
-using System.Net;
-using System.Net.Sockets;
-using System.Threading;
-using System.Threading.Tasks;
 using Area730.Notifications;
 using BrataRen.Six.Util;
 using com.adjust.sdk;
 using GooglePlayGames;
 using MenuSystem;
-using Newtonsoft.Json.Linq;
 using Prime31;
 using UnityEngine;
 using Xunit;
 
 namespace Game.Tests
 {
-    /// <summary>A loopback HttpListener standing as GA's server while it lives; GA's endpoints point at it.</summary>
-    sealed class GaSink : IDisposable
-    {
-        readonly HttpListener listener = new HttpListener();
-        readonly ConcurrentQueue<JObject> posts = new ConcurrentQueue<JObject>();
-        readonly string events = GA.config.AnalyticsEndpoint, attribution = GA.config.AttributionEndPoint;
-
-        public GaSink()
-        {
-            var tcp = new TcpListener(IPAddress.Loopback, 0);
-            tcp.Start();
-            string url = "http://127.0.0.1:" + ((IPEndPoint)tcp.LocalEndpoint).Port + "/";
-            tcp.Stop();
-            listener.Prefixes.Add(url);
-            listener.Start();
-            GA.config.AnalyticsEndpoint = url + "events";
-            GA.config.AttributionEndPoint = url + "id-mapping";
-            Task.Run(Serve);
-        }
-
-        async Task Serve()
-        {
-            try
-            {
-                while (true)
-                {
-                    var c = await listener.GetContextAsync();
-                    var post = JObject.Parse(new StreamReader(c.Request.InputStream).ReadToEnd());
-                    post["path"] = c.Request.Url.AbsolutePath;
-                    posts.Enqueue(post);
-                    c.Response.Close();
-                }
-            }
-            catch (Exception)
-            {
-            }
-        }
-
-        public JObject Wait(Func<JObject, bool> match)
-        {
-            for (int i = 0; i < 100; i++)
-            {
-                var found = posts.FirstOrDefault(match);
-                if (found != null)
-                {
-                    return found;
-                }
-                Thread.Sleep(50);
-            }
-            throw new Xunit.Sdk.XunitException("GA got no such post; it got: " + string.Join("\n", posts));
-        }
-
-        public void Dispose()
-        {
-            GA.config.AnalyticsEndpoint = events;
-            GA.config.AttributionEndPoint = attribution;
-            listener.Close();
-        }
-    }
-
     /// <summary>Jobs 13-15 and 19-22 through the host's game scene: rewarded video, remove ads, game service, notifications, retention, analytics, ads.</summary>
     public class ServiceJobsTests
     {
@@ -129,7 +62,7 @@ namespace Game.Tests
             s.Do("click CloseButton");
             Assert.Equal(MenuType.Main, SceneAccess.Active);
 
-            using (var ga = new GaSink())
+            using (var ga = new Loopback())
             {
                 GoogleIAB.StandInApprove = true;
                 s.Do("click RemoveAdsButton");
@@ -137,10 +70,12 @@ namespace Game.Tests
                 Assert.Equal("You successfully bought Remove Ads", main.label.text);
                 Assert.True(main.successIcon.gameObject.activeSelf && !main.failIcon.gameObject.activeSelf);
                 Assert.False(main.RemoveAdsButton.gameObject.activeSelf);
+                Assert.True(main.GameName.activeSelf);
                 Assert.True(GameServices.GetStoreManager().hasRemoveAds);
                 Assert.False(GameServices.GetAdvertising().IsBannerShown());
                 Assert.Equal(new[] { "remove_ads", "remove_ads" }, GoogleIAB.StandInPurchases);
-                ga.Wait(j => (string)j["event_type"] == "iap" && (string)j["parameters"]["item"] == "remove_ads" && (string)j["parameters"]["isFirst"] == "true");
+                var iap = ga.Events("iap", 1).Single();
+                Assert.Equal(new[] { "remove_ads", "true" }, new[] { (string)iap["item"], (string)iap["isFirst"] });
             }
 
             Play.Game(path);
@@ -171,37 +106,27 @@ namespace Game.Tests
             Play.NoExceptions();
         }
 
-        static int[] Reminders()
-        {
-            return AndroidNotifications.StandInScheduled.Keys.Where(k => k != 100).OrderBy(k => k).ToArray();
-        }
-
         [Fact]
         public void Notifications_BackgroundSchedulesRemindersReturnCancelsQuitSchedules()
         {
             var s = Play.Game();
-            Assert.Empty(Reminders());
+            Assert.Empty(SceneAccess.Reminders());
             s.Do("pause");
-            Assert.Equal(new[] { 1, 3, 7 }, Reminders());
-            Assert.Equal(new[] { 24, 72, 168 }, Reminders().Select(id => (int)Math.Round(AndroidNotifications.StandInScheduled[id].delay.TotalHours)));
+            Assert.Equal(new[] { 1, 3, 7 }, SceneAccess.Reminders());
+            Assert.Equal(new[] { 24, 72, 168 }, SceneAccess.Reminders().Select(id => (int)Math.Round(AndroidNotifications.StandInScheduled[id].delay.TotalHours)));
             s.Do("resume");
-            Assert.Empty(Reminders());
+            Assert.Empty(SceneAccess.Reminders());
             s.Do("quit");
-            Assert.Equal(new[] { 1, 3, 7 }, Reminders());
+            Assert.Equal(new[] { 1, 3, 7 }, SceneAccess.Reminders());
         }
 
         [Fact]
         public void Retention_ReturnAfterFiveMinutesSendsDays1_7_30OnceThroughAdjust()
         {
             var s = Play.Game();
-            var db = GameServices.GetDB();
-            db.SetString("install_date_key", Json.Serialize(DateTime.UtcNow.AddDays(-31)), true);
-            for (int round = 0; round < 2; round++)
-            {
-                s.Do("pause");
-                db.SetString("pause_date_key", Json.Serialize(DateTime.UtcNow.AddSeconds(-301)), true);
-                s.Do("resume");
-            }
+            GameServices.GetDB().SetString("install_date_key", Json.Serialize(DateTime.UtcNow.AddDays(-31)), true);
+            SceneAccess.LongAbsence(s);
+            SceneAccess.LongAbsence(s);
             Assert.Equal(new[] { "YOUR_ANDROID_DAY_1_EVENT_TOKEN", "YOUR_ANDROID_DAY_7_EVENT_TOKEN", "YOUR_ANDROID_DAY_30_EVENT_TOKEN" },
                 Adjust.StandInEvents.Select(e => e.eventToken));
             Play.NoExceptions();
@@ -211,18 +136,19 @@ namespace Game.Tests
         public void Analytics_EventsAndAdjustAttributionArePostedToGA()
         {
             var s = Play.Game();
-            using (var ga = new GaSink())
+            using (var ga = new Loopback())
             {
                 s.Do("click SoundButton");
-                var e = ga.Wait(j => (string)j["event_type"] == GameConfig.ANALYTICS__UI && (string)j["parameters"]["type"] == "sound_off");
-                Assert.Equal("/events", (string)e["path"]);
+                Assert.Contains(ga.Events(GameConfig.ANALYTICS__UI, 1), p => (string)p["type"] == "sound_off");
+                var e = ga.Posted("/ga").First(j => (string)j["event_type"] == GameConfig.ANALYTICS__UI && (string)j["parameters"]["type"] == "sound_off");
                 Assert.Equal(GameServices.GetUserService().GetUserID(), (string)e["user_id"]);
                 Assert.False(string.IsNullOrEmpty((string)e["app_id"]));
                 Assert.True((bool)e["test"]);
 
                 Adjust.StandInRaiseSessionSuccess("adid-42");
-                var a = ga.Wait(j => (string)j["attribution_id"] == "adid-42");
-                Assert.Equal("/id-mapping", (string)a["path"]);
+                Loopback.Until(() => ga.Posted("/ga/attribution").Count == 1);
+                var a = ga.Posted("/ga/attribution")[0];
+                Assert.Equal("adid-42", (string)a["attribution_id"]);
                 Assert.Equal(GameServices.GetUserService().GetUserID(), (string)a["user_id"]);
             }
             Play.NoExceptions();
