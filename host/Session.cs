@@ -29,7 +29,6 @@ namespace Host
         readonly Dictionary<string, int> seen = new Dictionary<string, int>();
         bool quit;
 
-        public string Startup { get; private set; }
         public bool Ended { get { return quit; } }
 
         Session(string scene)
@@ -49,7 +48,7 @@ namespace Host
                 current.Do("quit");
             }
             var s = current = new Session(scene);
-            s.Startup = Capture(() =>
+            Capture(() =>
             {
                 Scenes.SpriteNames.Clear();
                 StandIn.Reset();

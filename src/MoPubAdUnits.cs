@@ -3,7 +3,6 @@
 /// </summary>
 public enum MoPubAdUnits
 {
-    BANNER,
     INTERSTITIAL,
     REWARDED_VID
 }

@@ -4,7 +4,6 @@ using Entitas.CodeGenerator;
 
 public static class CoreComponentIds
 {
-    public const int TriggerHighScore = 0;
     public const int ChallengeCompleted = 1;
     public const int Challenge = 2;
     public const int ChallengeStarRuler = 3;
@@ -16,7 +15,6 @@ public static class CoreComponentIds
     public const int GameOver = 9;
     public const int GameState = 10;
     public const int Gravity = 11;
-    public const int LevelRequest = 12;
     public const int Loseable = 13;
     public const int Prefab = 14;
     public const int Skin = 15;

@@ -4,7 +4,6 @@ using Entitas.CodeGenerator;
 
 public static class UiComponentIds
 {
-    public const int TriggerHighScore = 0;
     public const int DailyChallengeBonus = 1;
     public const int HighScore = 2;
     public const int Score = 3;

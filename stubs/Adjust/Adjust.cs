@@ -1,5 +1,5 @@
 // Stand-in for the Adjust attribution SDK (com.adjust.sdk): keeps the started config and the tracked events; the
-// config's delegates fire only when a test calls one of the StandInRaise* methods.
+// config's session success delegate fires only when a test calls StandInRaiseSessionSuccess.
 using System;
 using System.Collections.Generic;
 using UnityEngine;
@@ -8,12 +8,12 @@ namespace com.adjust.sdk
 {
     public enum AdjustEnvironment
     {
-        Sandbox, Production
+        Production
     }
 
     public enum AdjustLogLevel
     {
-        Verbose, Debug, Info, Warn, Error
+        Info
     }
 
     public class AdjustSessionSuccess
@@ -36,23 +36,14 @@ namespace com.adjust.sdk
 
     public class AdjustConfig
     {
-        public readonly string appToken;
-        public readonly AdjustEnvironment environment;
-        public AdjustLogLevel logLevel;
         internal Action<AdjustSessionSuccess> sessionSuccess;
-        internal Action<AdjustSessionFailure> sessionFailure;
-        internal Action<AdjustEventSuccess> eventSuccess;
-        internal Action<AdjustEventFailure> eventFailure;
 
         public AdjustConfig(string appToken, AdjustEnvironment environment)
         {
-            this.appToken = appToken;
-            this.environment = environment;
         }
 
         public void setLogLevel(AdjustLogLevel logLevel)
         {
-            this.logLevel = logLevel;
         }
 
         public void setSessionSuccessDelegate(Action<AdjustSessionSuccess> sessionSuccessDelegate, string sceneName = "Adjust")
@@ -62,25 +53,20 @@ namespace com.adjust.sdk
 
         public void setSessionFailureDelegate(Action<AdjustSessionFailure> sessionFailureDelegate, string sceneName = "Adjust")
         {
-            sessionFailure = sessionFailureDelegate;
         }
 
         public void setEventSuccessDelegate(Action<AdjustEventSuccess> eventSuccessDelegate, string sceneName = "Adjust")
         {
-            eventSuccess = eventSuccessDelegate;
         }
 
         public void setEventFailureDelegate(Action<AdjustEventFailure> eventFailureDelegate, string sceneName = "Adjust")
         {
-            eventFailure = eventFailureDelegate;
         }
     }
 
     public class AdjustEvent
     {
         public readonly string eventToken;
-        public double? revenue;
-        public string currency;
 
         public AdjustEvent(string eventToken)
         {
@@ -89,8 +75,6 @@ namespace com.adjust.sdk
 
         public void setRevenue(double amount, string currency)
         {
-            revenue = amount;
-            this.currency = currency;
         }
     }
 
@@ -121,21 +105,6 @@ namespace com.adjust.sdk
         public static void StandInRaiseSessionSuccess(string adid)
         {
             StandInConfig?.sessionSuccess?.Invoke(new AdjustSessionSuccess { Adid = adid });
-        }
-
-        public static void StandInRaiseSessionFailure()
-        {
-            StandInConfig?.sessionFailure?.Invoke(new AdjustSessionFailure());
-        }
-
-        public static void StandInRaiseEventSuccess(string adid)
-        {
-            StandInConfig?.eventSuccess?.Invoke(new AdjustEventSuccess { Adid = adid });
-        }
-
-        public static void StandInRaiseEventFailure()
-        {
-            StandInConfig?.eventFailure?.Invoke(new AdjustEventFailure());
         }
     }
 }

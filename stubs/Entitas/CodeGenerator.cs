@@ -6,11 +6,8 @@ namespace Entitas.CodeGenerator
     [AttributeUsage(AttributeTargets.Class | AttributeTargets.Interface, AllowMultiple = true)]
     public class PoolAttribute : Attribute
     {
-        public readonly string poolName;
-
         public PoolAttribute(string poolName)
         {
-            this.poolName = poolName;
         }
     }
 

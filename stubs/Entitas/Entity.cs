@@ -32,7 +32,6 @@ namespace Entitas
         }
 
         public int creationIndex { get { return _creationIndex; } }
-        public int retainCount { get { return _owners.Count; } }
 
         public Entity AddComponent(int index, IComponent component)
         {

@@ -90,8 +90,7 @@ namespace Entitas
     public enum GroupEventType
     {
         OnEntityAdded,
-        OnEntityRemoved,
-        OnEntityAddedOrRemoved
+        OnEntityRemoved
     }
 
     public struct TriggerOnEvent
@@ -111,16 +110,6 @@ namespace Entitas
         public static TriggerOnEvent OnEntityAdded(this IMatcher matcher)
         {
             return new TriggerOnEvent(matcher, GroupEventType.OnEntityAdded);
-        }
-
-        public static TriggerOnEvent OnEntityRemoved(this IMatcher matcher)
-        {
-            return new TriggerOnEvent(matcher, GroupEventType.OnEntityRemoved);
-        }
-
-        public static TriggerOnEvent OnEntityAddedOrRemoved(this IMatcher matcher)
-        {
-            return new TriggerOnEvent(matcher, GroupEventType.OnEntityAddedOrRemoved);
         }
     }
 }

@@ -19,8 +19,6 @@ namespace Entitas
             UnityEngine.StandIn.Resetting += Reset;
         }
 
-        public int count { get { return _entities.Count; } }
-
         public Entity CreateEntity()
         {
             var entity = new Entity(this, _totalComponents, _creationIndex++);
@@ -122,9 +120,6 @@ namespace Entitas
             _matcher = matcher;
         }
 
-        public IMatcher matcher { get { return _matcher; } }
-        public int count { get { return _entities.Count; } }
-
         public void HandleEntitySilently(Entity entity)
         {
             if (_matcher.Matches(entity))
@@ -176,11 +171,6 @@ namespace Entitas
             OnEntityAdded = null;
             OnEntityRemoved = null;
             OnEntityUpdated = null;
-        }
-
-        public bool ContainsEntity(Entity entity)
-        {
-            return _members.Contains(entity);
         }
 
         public Entity[] GetEntities()

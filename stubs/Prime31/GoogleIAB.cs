@@ -16,7 +16,7 @@ namespace Prime31
     {
         public enum GooglePurchaseState
         {
-            Purchased, Canceled, Refunded
+            Purchased
         }
 
         public string productId { get; internal set; }

@@ -24,11 +24,6 @@ namespace UnityEngine
         public override int GetHashCode() { return x.GetHashCode() ^ y.GetHashCode() << 2; }
         public static implicit operator Vector2(Vector3 v) { return new Vector2(v.x, v.y); }
         public static implicit operator Vector3(Vector2 v) { return new Vector3(v.x, v.y, 0); }
-
-        public override string ToString()
-        {
-            return string.Format(CultureInfo.InvariantCulture, "({0:F1}, {1:F1})", x, y);
-        }
     }
 
     public struct Vector3
@@ -60,9 +55,7 @@ namespace UnityEngine
 
     public struct Quaternion
     {
-        public float x, y, z, w;
-
-        public static Quaternion identity { get { return new Quaternion { w = 1 }; } }
+        public static Quaternion identity { get { return new Quaternion(); } }
     }
 
     public struct Color
@@ -110,14 +103,8 @@ namespace UnityEngine
 
     public struct Rect
     {
-        public float x, y, width, height;
-
         public Rect(float x, float y, float width, float height)
         {
-            this.x = x;
-            this.y = y;
-            this.width = width;
-            this.height = height;
         }
     }
 

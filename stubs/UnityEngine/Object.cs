@@ -28,11 +28,6 @@ namespace UnityEngine
             return !(x == y);
         }
 
-        public static implicit operator bool(Object o)
-        {
-            return o != null;
-        }
-
         public override bool Equals(object other)
         {
             return ReferenceEquals(this, other);
@@ -89,7 +84,6 @@ namespace UnityEngine
 
     public class UnityException : Exception
     {
-        public UnityException(string message) : base(message) { }
     }
 
     public static class Debug

@@ -44,14 +44,11 @@ namespace UnityEngine
     {
         public Collider2D collider { get; internal set; }
         public GameObject gameObject { get { return collider.gameObject; } }
-        public Transform transform { get { return collider.transform; } }
-        public Rigidbody2D rigidbody { get { return collider.GetComponent<Rigidbody2D>(); } }
     }
 
     public struct RaycastHit2D
     {
         public Collider2D collider { get; internal set; }
-        public Vector2 point { get; internal set; }
         public Transform transform { get { return collider is null ? null : collider.transform; } }
 
         public static implicit operator bool(RaycastHit2D hit) { return !(hit.collider is null); }
@@ -72,7 +69,7 @@ namespace UnityEngine
                 if (c is Collider2D col && col.Box(out var x, out var y, out var hx, out var hy)
                     && Math.Abs(origin.x - x) <= hx && Math.Abs(origin.y - y) <= hy)
                 {
-                    hit = new RaycastHit2D { collider = col, point = origin };
+                    hit = new RaycastHit2D { collider = col };
                 }
             }
             return hit;

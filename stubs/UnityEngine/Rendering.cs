@@ -99,12 +99,10 @@ namespace UnityEngine
     public class Sprite : Object
     {
         public Texture2D texture { get; private set; }
-        public Rect rect { get; private set; }
-        public Vector2 pivot { get; private set; }
 
         public static Sprite Create(Texture2D texture, Rect rect, Vector2 pivot)
         {
-            return new Sprite { texture = texture, rect = rect, pivot = pivot };
+            return new Sprite { texture = texture };
         }
     }
 
@@ -120,7 +118,7 @@ namespace UnityEngine
 
     public enum TextAnchor
     {
-        UpperLeft, UpperCenter, UpperRight, MiddleLeft, MiddleCenter, MiddleRight, LowerLeft, LowerCenter, LowerRight
+        MiddleCenter
     }
 
     public class TextMesh : Component
@@ -133,7 +131,6 @@ namespace UnityEngine
         public float duration = 5;
         public Color startColor = Color.white;
         [SerializeField] internal Vector3 shapeBox = Vector3.one;
-        [SerializeField] internal Burst[] bursts = new Burst[0];
 
         public ShapeModule shape { get { return new ShapeModule(this); } }
         public EmissionModule emission { get { return new EmissionModule(this); } }
@@ -149,22 +146,15 @@ namespace UnityEngine
 
         public struct EmissionModule
         {
-            readonly ParticleSystem system;
+            internal EmissionModule(ParticleSystem system) { }
 
-            internal EmissionModule(ParticleSystem system) { this.system = system; }
-
-            public void SetBursts(Burst[] bursts) { system.bursts = bursts; }
+            public void SetBursts(Burst[] bursts) { }
         }
 
         public struct Burst
         {
-            public float time;
-            public short minCount, maxCount;
-
             public Burst(float time, short count)
             {
-                this.time = time;
-                minCount = maxCount = count;
             }
         }
     }

@@ -70,18 +70,9 @@ namespace UnityEngine
             D.strings.Remove(key);
         }
 
-        public static void DeleteAll()
-        {
-            data = new Data();
-            loaded = true;
-        }
-
         public static void SetInt(string key, int value) { DeleteKey(key); D.ints[key] = value; }
-        public static void SetFloat(string key, float value) { DeleteKey(key); D.floats[key] = value; }
         public static void SetString(string key, string value) { DeleteKey(key); D.strings[key] = value; }
 
-        public static int GetInt(string key, int defaultValue = 0) { return D.ints.TryGetValue(key, out var v) ? v : defaultValue; }
-        public static float GetFloat(string key, float defaultValue = 0) { return D.floats.TryGetValue(key, out var v) ? v : defaultValue; }
         public static string GetString(string key, string defaultValue = "") { return D.strings.TryGetValue(key, out var v) ? v : defaultValue; }
 
         public static void Save()

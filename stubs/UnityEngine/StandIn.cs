@@ -31,7 +31,6 @@ namespace UnityEngine
 
         public static string PrefsPath
         {
-            get { return PlayerPrefs.path; }
             set { PlayerPrefs.path = value; PlayerPrefs.loaded = false; }
         }
 

@@ -31,7 +31,7 @@ namespace UnityEngine
 
     public enum KeyCode
     {
-        None, B, D, G, L, M, R, S, Escape, LeftArrow, RightArrow, UpArrow, DownArrow
+        B, D, G, L, M, R, S, Escape, LeftArrow, RightArrow, UpArrow, DownArrow
     }
 
     public static class Input

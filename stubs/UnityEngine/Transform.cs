@@ -22,7 +22,6 @@ namespace UnityEngine
 
         public Vector3 eulerAngles
         {
-            get { return localEulerAngles; }
             set { localEulerAngles = value; }
         }
 

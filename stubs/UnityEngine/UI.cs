@@ -30,8 +30,6 @@ namespace UnityEngine.Events
         readonly List<UnityAction<T0>> listeners = new List<UnityAction<T0>>();
 
         public void AddListener(UnityAction<T0> call) { listeners.Add(call); }
-        public void RemoveListener(UnityAction<T0> call) { listeners.Remove(call); }
-        public void RemoveAllListeners() { listeners.Clear(); }
 
         public void Invoke(T0 arg0)
         {
@@ -111,7 +109,6 @@ namespace UnityEngine.UI
         /// <summary>Setting a different position raises onValueChanged at once.</summary>
         public Vector2 normalizedPosition
         {
-            get { return position; }
             set
             {
                 if (value.x != position.x || value.y != position.y)

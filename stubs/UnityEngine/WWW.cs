@@ -14,11 +14,8 @@ namespace UnityEngine
         volatile bool done;
         string _text = "", _error;
 
-        public WWW(string url) : this(url, null) { }
-
         public WWW(string url, byte[] postData)
         {
-            this.url = url;
             if (!Uri.TryCreate(url, UriKind.Absolute, out var uri) || !uri.IsLoopback)
             {
                 _error = "Cannot resolve destination host";
@@ -54,7 +51,6 @@ namespace UnityEngine
             done = true;
         }
 
-        public string url { get; }
         public bool isDone { get { return done; } }
         public string error { get { return done ? _error : null; } }
         public string text { get { return done ? _text : ""; } }

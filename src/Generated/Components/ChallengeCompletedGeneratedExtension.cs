@@ -23,12 +23,6 @@ namespace Entitas
                 }
             }
         }
-
-        public Entity IsChallengeCompleted(bool value)
-        {
-            isChallengeCompleted = value;
-            return this;
-        }
     }
 
     public partial class Pool

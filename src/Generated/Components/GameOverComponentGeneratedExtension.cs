@@ -23,12 +23,6 @@ namespace Entitas
                 }
             }
         }
-
-        public Entity IsGameOver(bool value)
-        {
-            isGameOver = value;
-            return this;
-        }
     }
 
     public partial class Pool

@@ -12,7 +12,6 @@ namespace BrataRen.Framework.Verification
 
     public interface IVerifier
     {
-        void Verify(IReceipt receipt, VerificationHandler callback);
     }
 
     public delegate void VerificationHandler(bool isSuccessful, VerificationError error);

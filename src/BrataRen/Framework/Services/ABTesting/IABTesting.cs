@@ -1,4 +1,3 @@
-using System;
 using Newtonsoft.Json.Linq;
 
 namespace BrataRen.Framework.Services.ABTesting
@@ -17,10 +16,5 @@ namespace BrataRen.Framework.Services.ABTesting
 
     public interface IABTesting
     {
-        event TestEntryHandler OnEnterTest;
-        GABTest? activeTest { get; }
-        bool hasActiveTest { get; }
-        bool CanRequestTest();
-        void RequestTest(Action completionCallback);
     }
 }

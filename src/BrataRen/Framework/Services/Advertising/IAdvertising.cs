@@ -12,12 +12,6 @@ namespace BrataRen.Framework.Services.Advertising
 
     public class AdEventData<TAdUnit>
     {
-        public AdEventData(TAdUnit adUnit)
-        {
-            this.adUnit = adUnit;
-        }
-
-        public TAdUnit adUnit { get; private set; }
     }
 
     public delegate void AdEventHandler<TAdUnit>(AdEvent adEvent, AdEventData<TAdUnit> eventData);

@@ -162,7 +162,7 @@ namespace BrataRen.Framework.Services.Advertising
             List<Listener> list;
             if (_listeners.TryGetValue(adEvent, out list))
             {
-                var data = new AdEventData<MoPubAdUnits>(adUnit);
+                var data = new AdEventData<MoPubAdUnits>();
                 foreach (var listener in list.ToArray())
                 {
                     if (listener.once)

@@ -27,13 +27,6 @@ namespace BrataRen.Framework.Services.GameService
     {
         public RankContainer(int rank, int totalScores, bool succeeded)
         {
-            this.rank = rank;
-            this.totalScores = totalScores;
-            this.succeeded = succeeded;
         }
-
-        public int rank { get; private set; }
-        public int totalScores { get; private set; }
-        public bool succeeded { get; private set; }
     }
 }
