@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using System.Linq;
 
 namespace BrataRen.Framework.Services.Advertising
 {
@@ -151,14 +152,6 @@ namespace BrataRen.Framework.Services.Advertising
 
         void Raise(AdEvent adEvent, string id)
         {
-            MoPubAdUnits adUnit = MoPubAdUnits.INTERSTITIAL;
-            foreach (var pair in _ids)
-            {
-                if (pair.Value == id)
-                {
-                    adUnit = pair.Key;
-                }
-            }
             List<Listener> list;
             if (_listeners.TryGetValue(adEvent, out list))
             {
@@ -174,6 +167,7 @@ namespace BrataRen.Framework.Services.Advertising
             }
             if ((adEvent == AdEvent.INTERSTITIAL_DISMISSED || adEvent == AdEvent.REWARDED_DISMISSED) && _prepareNext.Remove(id))
             {
+                MoPubAdUnits adUnit = _ids.First(pair => pair.Value == id).Key;
                 if (adEvent == AdEvent.INTERSTITIAL_DISMISSED)
                 {
                     PrepareInterstitial(adUnit);

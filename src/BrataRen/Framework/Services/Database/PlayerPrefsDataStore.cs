@@ -75,7 +75,7 @@ namespace BrataRen.Framework.Services.Database
             string previous = Read(Key(key));
             SetBool(Key(key), value, flush);
             List<DataStoreListener> list;
-            if (previous != (value ? "1" : "0") && _listeners.TryGetValue(key, out list))
+            if (previous != Read(Key(key)) && _listeners.TryGetValue(key, out list))
             {
                 foreach (var listener in list.ToArray())
                 {
