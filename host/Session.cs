@@ -449,7 +449,7 @@ namespace Host
             o.AppendLine("  texts: " + string.Join(", ", texts.Select(t => t.name + " " + Quote(t.text))));
             var buttons = menu.gameObject.GetComponentsInChildren<Button>(false);
             o.AppendLine("  buttons: " + string.Join(", ", buttons.Select(b => ButtonInfo(b, buttons))));
-            var icons = menu.gameObject.GetComponentsInChildren<Image>(false).Where(i => i.gameObject.GetComponentInParent<Button>() == null && i.sprite != null && i.name != "GameName");
+            var icons = menu.gameObject.GetComponentsInChildren<Image>(false).Where(i => i.gameObject.GetComponentInParent<Button>() == null && i.sprite != null);
             var shown = string.Join(", ", icons.Select(i => i.name + " [" + (SpriteName(i.sprite) ?? i.sprite.texture.width + "x" + i.sprite.texture.height)
                 + (Near(i.color, 226, 168, 21) ? " lit" : "") + "]"));
             if (shown.Length > 0)

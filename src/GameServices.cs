@@ -45,11 +45,6 @@ public static class GameServices
     private static SkinManager _skinManager;
     private static RewardedVideoManager _rewardedVideoManager;
 
-    public static bool isInitialized
-    {
-        get { return _providers != null; }
-    }
-
     public static void Initialize()
     {
         if (_providers != null)

@@ -67,7 +67,6 @@ namespace Game.Tests
         {
             var s = Endless.Game("\"star\":\"7\",\"highscore\":\"40\",\"temp_score\":\"15\"");
             var look = s.Do("look");
-            Assert.True(GameServices.isInitialized);
             Assert.Equal(MenuType.Main, SceneAccess.Active);
             Assert.Contains("texts: HighScoreText \"40\", ScoreText \"15\", StarText \"7\"", look);
             Assert.False(GameServices.GetDB().GetBool("GPGSInitialAuth", true));

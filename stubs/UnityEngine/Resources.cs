@@ -35,7 +35,6 @@ namespace UnityEngine
         internal sealed class Data
         {
             public Dictionary<string, int> ints { get; set; } = new Dictionary<string, int>();
-            public Dictionary<string, float> floats { get; set; } = new Dictionary<string, float>();
             public Dictionary<string, string> strings { get; set; } = new Dictionary<string, string>();
         }
 
@@ -60,13 +59,12 @@ namespace UnityEngine
 
         public static bool HasKey(string key)
         {
-            return D.ints.ContainsKey(key) || D.floats.ContainsKey(key) || D.strings.ContainsKey(key);
+            return D.ints.ContainsKey(key) || D.strings.ContainsKey(key);
         }
 
         public static void DeleteKey(string key)
         {
             D.ints.Remove(key);
-            D.floats.Remove(key);
             D.strings.Remove(key);
         }
 

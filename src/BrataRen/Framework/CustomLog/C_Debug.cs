@@ -1,18 +1,13 @@
 namespace CustomLog
 {
     /// <summary>
-    /// Log wrapper that can be switched off.
+    /// Log wrapper over the engine's log.
     /// </summary>
     public static class C_Debug
     {
-        public static bool enabled = true;
-
         public static void Log(object message)
         {
-            if (enabled)
-            {
-                UnityEngine.Debug.Log(message);
-            }
+            UnityEngine.Debug.Log(message);
         }
     }
 }
