@@ -129,6 +129,7 @@ public class AchievementProvider
 
 	public void Destroy()
 	{
+		GameServices.GetGameService().OnAuthenticate -= HandleOnAuthenticate;
 	}
 
 	#endregion
@@ -164,7 +165,7 @@ public class AchievementProvider
 				{
 					// The value is rebuilt from a percent and rounded down. For example, 50% of a
 					// target of 3 gives 1.
-					match.currentValue = Mathf.FloorToInt(((float)cloudAch.percentCompleted/100f)*match.targetValue);
+					match.currentValue = Mathf.FloorToInt((float)(cloudAch.percentCompleted/100.0*match.targetValue));
 				}
 			}
 		});

@@ -60,18 +60,19 @@ public class ChallengeMenu : Menu
 		// of 3. With 60 levels there are 20 rows; the top row stays in 0..15 and is scaled by (20
 		// - 2) = 18, so value.y = 1 (the top) gives row 0.
 		int startIndex = (int)Mathf.Clamp((1.0f - value.y) * (columnSize - activateButtonCount / rowSize / 2), 0, columnSize - activateButtonCount / rowSize);
-		// Scrolling down: the rows that left the top go back to the pool and the same number of
-		// rows are built below the old window, so about 15 pooled buttons stay live.
+		// Scrolling down: the rows that left the top go back to the pool and the rows new to the
+		// window are built, so about 15 pooled buttons stay live even after a jump of more than
+		// a window.
 		if (tempMin < startIndex)
 		{
-			ReturnButtons(tempMin * rowSize, startIndex * rowSize);
-			InitializeButtons((tempMin + activateButtonCount / rowSize) * rowSize, (startIndex + activateButtonCount / rowSize) * rowSize);
+			ReturnButtons(tempMin * rowSize, Mathf.Min(startIndex, tempMin + activateButtonCount / rowSize) * rowSize);
+			InitializeButtons(Mathf.Max(tempMin + activateButtonCount / rowSize, startIndex) * rowSize, (startIndex + activateButtonCount / rowSize) * rowSize);
 			tempMin = startIndex;
 		}
 		else if (tempMin > startIndex)
 		{
-			ReturnButtons((startIndex + activateButtonCount / rowSize) * rowSize, (tempMin + activateButtonCount / rowSize) * rowSize);
-			InitializeButtons(startIndex * rowSize, tempMin * rowSize);
+			ReturnButtons(Mathf.Max(startIndex + activateButtonCount / rowSize, tempMin) * rowSize, (tempMin + activateButtonCount / rowSize) * rowSize);
+			InitializeButtons(startIndex * rowSize, Mathf.Min(tempMin, startIndex + activateButtonCount / rowSize) * rowSize);
 			tempMin = startIndex;
 		}
 	}
@@ -388,7 +389,7 @@ public class ChallengeMenu : Menu
 		var count = challenges.challengeData.Count;
 		// The ratio is the index of the first saved level with fewer than 3 stars. If no such
 		// level is found, every level counts.
-		for (int i = 0; i < savedChallengeData.data.Count; i++)
+		for (int i = 0; i < challenges.challengeData.Count; i++)
 		{
 			if (savedChallengeData.data.ContainsKey("challenge" + challenges.challengeData[i].id) == true)
 			{

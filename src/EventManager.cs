@@ -90,9 +90,8 @@ public class EventManager : IProvider
 
     public void SendChallengeOver()
     {
-        // Star count is read from the regular challenge save even for daily runs; a daily id not
-        // in that save makes the lookup throw.
-        ChallengeSaveData savedChallengeData = GameServices.GetChallengeManager().GetSavedChallengeData();
+        // Star count is read from the save of the run's kind, daily or regular.
+        ChallengeSaveData savedChallengeData = Pools.core.challenge.isDaily ? GameServices.GetDailyChallengeManager().GetDailySavedChallengeData() : GameServices.GetChallengeManager().GetSavedChallengeData();
         GameStateData data = Pools.core.gameState.data;
 
         Dictionary<string, string> taskParams = new Dictionary<string, string>();

@@ -50,9 +50,9 @@ public class GAConfig
     public string ApplicationVersion;
     public string AnalyticsEndpoint = ANALYTICS_URL;
     /// <summary>
-    /// ANALYTICS_URL already ends in a slash, so this path has a double slash before id-mapping.
+    /// ANALYTICS_URL already ends in a slash, so id-mapping follows it directly.
     /// </summary>
-    public string AttributionEndPoint = string.Format("{0}/id-mapping", ANALYTICS_URL);
+    public string AttributionEndPoint = string.Format("{0}id-mapping", ANALYTICS_URL);
 
 	public Dictionary<string, Func<string>> PayloadAdditions = new Dictionary<string, Func<string>>();
 

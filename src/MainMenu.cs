@@ -375,7 +375,7 @@ public class MainMenu : Menu
         Text[] texts = FloatingTextController.GetComponentsInChildren<Text>();
         for (int i = 0; i < texts.Length; i++)
         {
-            if (texts[i] == null && texts[i].gameObject != null)
+            if (texts[i] != null && texts[i].gameObject != null)
             {
                 Destroy(texts[i].gameObject);
             }

@@ -103,8 +103,11 @@ internal class NotificationProvider : IProvider, Notification
 	{
         SceneAttachment.RemovePauseListener(OnPause);
     	CancelAll();
-    	// Reschedules on shutdown without checking isEnabled, unlike OnPause.
+    	// Reschedules on shutdown only while enabled, like OnPause.
+    	if(isEnabled)
+    	{
     	SetNotifications();
+    	}
 
     	// Saved so the next Init knows which reminders are still pending and can cancel them.
     	GameServices.GetDB().SetLong(KEY_D1_TIMESTAMP, day1timestamp, true);

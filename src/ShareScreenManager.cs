@@ -54,7 +54,7 @@ public class ShareScreenManager : MonoBehaviour
         RenderTexture.active = rt;
         // Reads a 926x622 region centred in the 1080x1920 render, starting at (77, 649), into the
         // texture.
-        texture.ReadPixels(new Rect(width / 2 - textureWidth / 2, height / 2 - textureHeight / 2, width / 2 + textureWidth / 2, height / 2 + textureHeight / 2), 0, 0);
+        texture.ReadPixels(new Rect(width / 2 - textureWidth / 2, height / 2 - textureHeight / 2, textureWidth, textureHeight), 0, 0);
         _camera.targetTexture = null;
         RenderTexture.active = null;
         Destroy(rt);

@@ -60,9 +60,9 @@ public class SkinShopMenu : MenuSystem.Menu
     void Init()
     {
         rowSize = 3;
-        // Integer division, so with 25 skins this gives 8 rows, and the scroll window math ignores
-        // the last partial row.
-        columnSize = skinGenerator.skinData.Length / rowSize;
+        // Rounded up, so with 25 skins this gives 9 rows and the scroll window reaches the last
+        // partial row.
+        columnSize = (skinGenerator.skinData.Length + rowSize - 1) / rowSize;
     }
 
     private void OnStarChanged(Group group, Entity entity, int index, IComponent component)
@@ -73,22 +73,22 @@ public class SkinShopMenu : MenuSystem.Menu
     void OnScrollRect(Vector2 value)
     {
         // First visible row from scroll position, where y=1 is the top. With 30 skins: 10 rows,
-        // scaled by 10-4=6 and capped at 10-8=2 rows.
-        int count = (int)Mathf.Clamp((1 - value.y) * (columnSize -(activateButtonCount/rowSize/2)),0, columnSize - (activateButtonCount/rowSize));
+        // scaled by 10-4=6 and capped at 10-8=2 rows; at 0 when every row fits in the window.
+        int count = (int)Mathf.Clamp((1 - value.y) * (columnSize -(activateButtonCount/rowSize/2)),0, Mathf.Max(0, columnSize - (activateButtonCount/rowSize)));
         if( tempMin < count )
         {
-            // Scrolling down: release rows that left the top, then fill the same number of rows
-            // below the old window.
-            ReturnButtons(tempMin*rowSize,(count)*rowSize);
-            InitializeButtons((tempMin + (activateButtonCount/rowSize))*rowSize,((count) + (activateButtonCount/rowSize))*rowSize);
+            // Scrolling down: release rows that left the top, then fill the rows new to the
+            // window, also after a jump of more than a window.
+            ReturnButtons(tempMin*rowSize,Mathf.Min(count, tempMin + (activateButtonCount/rowSize))*rowSize);
+            InitializeButtons(Mathf.Max(tempMin + (activateButtonCount/rowSize), count)*rowSize,((count) + (activateButtonCount/rowSize))*rowSize);
             tempMin = count;
         }
         else if ( tempMin > count )
         {
             // Scrolling up: release rows that left the bottom and fill the rows newly exposed
             // above.
-            ReturnButtons(((count) + (activateButtonCount/rowSize))*rowSize,((tempMin) + (activateButtonCount/rowSize))*rowSize);
-            InitializeButtons(count*rowSize,(tempMin)*rowSize);
+            ReturnButtons(Mathf.Max(count + (activateButtonCount/rowSize), tempMin)*rowSize,((tempMin) + (activateButtonCount/rowSize))*rowSize);
+            InitializeButtons(count*rowSize,Mathf.Min(tempMin, count + (activateButtonCount/rowSize))*rowSize);
             tempMin = count; 
         } 
     }
@@ -188,7 +188,8 @@ public class SkinShopMenu : MenuSystem.Menu
 
     void InitializeButtons(int startIndex, int finishIndex)
     {
-        for( int i = startIndex; i<finishIndex; i++)
+        // The last window may reach past the last skin.
+        for( int i = startIndex; i<finishIndex && i<skinGenerator.skinData.Length; i++)
         {
             // A skin with no saved entry counts as locked.
             if(savedSkinData.savedData.ContainsKey(skinGenerator.skinData[i].id))
@@ -224,7 +225,7 @@ public class SkinShopMenu : MenuSystem.Menu
     /// </summary>
     void ReturnButtons(int startIndex, int finishIndex)
     {
-        for(int i = startIndex; i < finishIndex; i++)
+        for(int i = startIndex; i < finishIndex && i < skinGenerator.skinData.Length; i++)
         {
             Button component = buttonComponents[i].GetComponentInChildren<Button>();
             component.onClick.RemoveAllListeners();

@@ -30,7 +30,7 @@ public class ViewController : MonoBehaviour
     Pools.core.GetGroup(CoreMatcher.Skin).OnEntityAdded += OnSkinAdded;
   }
 
-  private void Destroy() {
+  private void OnDestroy() {
     Pools.core.GetGroup(Matcher.AllOf(CoreMatcher.Prefab).NoneOf(CoreMatcher.View)).OnEntityAdded -= OnEntityWithPrefabAdded;
     Pools.core.GetGroup(CoreMatcher.View).OnEntityRemoved -= OnEntityWithPrefabRemoved;
     Pools.core.GetGroup(Matcher.AllOf(CoreMatcher.Transform)).OnEntityAdded -= OnEntityWithTransformAdded;
@@ -41,7 +41,7 @@ public class ViewController : MonoBehaviour
     Pools.core.GetGroup(CoreMatcher.StarRuler).OnEntityAdded -= OnStarRulerAdded;
     Pools.core.GetGroup(CoreMatcher.ChallengeStarRuler).OnEntityAdded -= OnChallengeStarRulerAdded;
     Pools.core.GetGroup(CoreMatcher.CollectStar).OnEntityAdded -= OnStarCollect;
-    Pools.core.GetGroup(CoreMatcher.Skin).OnEntityAdded += OnSkinAdded;
+    Pools.core.GetGroup(CoreMatcher.Skin).OnEntityAdded -= OnSkinAdded;
   }
 
   private void OnEntityWithPrefabRemoved(Group group, Entity entity, int index, IComponent component)

@@ -200,9 +200,9 @@ namespace Game.Tests
         public void LaterSyncBringsBackTheReportedProgress()
         {
             Play.Game();
-            SignedIn(new Achievement(null, "steps", AchievementType.STAR, 4, true)).AddProgress(AchievementType.STAR, 2);
-            var next = SignedIn(new Achievement(null, "steps", AchievementType.STAR, 4, true));
-            Assert.Equal(2, next.achievements[0].currentValue);
+            SignedIn(new Achievement(null, "steps", AchievementType.STAR, 4, true), new Achievement(null, "thirds", AchievementType.STAR, 3, true)).AddProgress(AchievementType.STAR, 2);
+            var next = SignedIn(new Achievement(null, "steps", AchievementType.STAR, 4, true), new Achievement(null, "thirds", AchievementType.STAR, 3, true));
+            Assert.Equal(new[] { 2, 2 }, next.achievements.Select(a => a.currentValue));
         }
     }
 }

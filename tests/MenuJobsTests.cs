@@ -81,10 +81,14 @@ namespace Game.Tests
             Assert.Matches("^23:5[89]$", menu.DailyChallengeText.text);
             Assert.Equal(new[] { true, false, false }, menu.DailyChallengeButtons.Select(b => b.interactable));
 
-            s.Do("click DailyButton1");
-            Assert.Equal(MenuType.ChallengeInGame, SceneAccess.Active);
-            SceneAccess.Until(s, () => SceneAccess.Active == MenuType.Challenge);
-            SceneAccess.Until(s, () => Pools.ui.star.value == 3 + 1);
+            using (var ga = new Loopback())
+            {
+                s.Do("click DailyButton1");
+                Assert.Equal(MenuType.ChallengeInGame, SceneAccess.Active);
+                SceneAccess.Until(s, () => SceneAccess.Active == MenuType.Challenge);
+                SceneAccess.Until(s, () => Pools.ui.star.value == 3 + 1);
+                Assert.Equal("3", (string)ga.Events(GameConfig.ANALYTICS__ENDGAME, 1).Single(p => (string)p["game_t"] == "dch")["star_count"]);
+            }
             Assert.Equal(new[] { true, true, false }, menu.DailyChallengeButtons.Select(b => b.interactable));
             Assert.Equal(3, SceneAccess.Stars(menu.DailyChallengeButtons[0]));
             Play.NoExceptions();

@@ -7,6 +7,7 @@ using com.adjust.sdk;
 using GooglePlayGames;
 using MenuSystem;
 using UnityEngine;
+using UnityEngine.UI;
 using Xunit;
 
 namespace Game.Tests
@@ -19,10 +20,47 @@ namespace Game.Tests
         {
             var s = SceneAccess.Returning(() =>
             {
+                // A save from a longer challenge file keeps a level that this one lacks.
+                GameServices.GetChallengeManager().GetSavedChallengeData().data["challenge31"] = 3;
                 for (int id = 1; id <= 30; id++) GameServices.GetChallengeManager().SetChallengeData(id, 3);
             });
             s.Do("click ChallengeButton");
             Assert.Equal("30/30", SceneAccess.Menu<ChallengeMenu>().LevelRatioText.text);
+        }
+
+        [Fact]
+        public void ChallengeGrid_AFlickOfMoreThanAWindowSwapsTheWholeWindow()
+        {
+            var s = SceneAccess.Returning();
+            var levels = GameServices.GetChallengeManager().GetChallengeGenerator().challengeData;
+            for (int id = 31; id <= 60; id++) levels.Add(new ChallengeData { id = id, challengePatternData = levels[0].challengePatternData });
+            s.Do("click ChallengeButton");
+            var grid = SceneAccess.Menu<ChallengeMenu>().GridLayout;
+            s.Do("scroll ScrollView 0");
+            Assert.Null(SceneAccess.Slot(grid, 44));
+            Assert.Equal("60", SceneAccess.Slot(grid, 59).GetComponentInChildren<Text>().text);
+            s.Do("scroll ScrollView 1");
+            Assert.NotNull(SceneAccess.Slot(grid, 0));
+            Assert.Null(SceneAccess.Slot(grid, 15));
+            Play.NoExceptions();
+        }
+
+        [Theory]
+        [InlineData(10)]
+        [InlineData(25)]
+        [InlineData(60)]
+        public void SkinGrid_EverySkinGetsAButtonWhateverTheirCount(int count)
+        {
+            var s = SceneAccess.Returning();
+            var generator = GameServices.GetSkinManager().GetSkinGenerator();
+            generator.skinData = Enumerable.Range(0, count).Select(i => new SkinGenerator.SkinData { id = i, sprite = generator.skinData[i % 30].sprite, price = 50 }).ToArray();
+            s.Do("click SkinShopButton");
+            var grid = SceneAccess.Menu<SkinShopMenu>().GridLayout;
+            s.Do("scroll ScrollView 0");
+            Assert.NotNull(SceneAccess.Slot(grid, count - 1));
+            s.Do("scroll ScrollView 1");
+            Assert.NotNull(SceneAccess.Slot(grid, 0));
+            Play.NoExceptions();
         }
 
         [Theory]
@@ -127,13 +165,15 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void Notifications_DisabledStayOffNextRunAndBackgroundSchedulesNone()
+        public void Notifications_DisabledStayOffNextRunAndBackgroundAndQuitScheduleNone()
         {
             var path = Play.NewPrefsPath();
             Play.Game(path);
             ((NotificationProvider)GameServices.GetNotifications()).isEnabled = false;
             var s = Play.Game(path);
             s.Do("pause");
+            Assert.Empty(SceneAccess.Reminders());
+            s.Do("quit");
             Assert.Empty(SceneAccess.Reminders());
         }
 
