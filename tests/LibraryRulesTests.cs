@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using BrataRen.Framework.Services.ABTesting;
-using BrataRen.Framework.Services.Database;
 using BrataRen.Framework.Services.StoreSystem;
 using BrataRen.Framework.Verification;
 using GooglePlayGames;
@@ -57,7 +56,7 @@ namespace Game.Tests
                 closed.RequestTest(null);
                 closed.Destroy();
                 var old = new GABTest("t0", "A", DateTime.UtcNow.AddDays(-1), new JObject());
-                ((IWDataStore)GameServices.GetDB()).SetString("ab_active_test_key", JsonConvert.SerializeObject(old));
+                GameServices.GetDB().SetString("ab_active_test_key", JsonConvert.SerializeObject(old));
                 var ab = LibraryTests.AB(server);
                 Assert.False(ab.hasActiveTest);
                 Assert.False(GameServices.GetDB().HasKey("ab_active_test_key"));

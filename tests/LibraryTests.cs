@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using BrataRen.Framework.Services.ABTesting;
-using BrataRen.Framework.Services.Database;
 using BrataRen.Framework.Services.HiScore;
 using BrataRen.Framework.Services.StoreSystem;
 using BrataRen.Framework.Verification;
@@ -59,7 +58,7 @@ namespace Game.Tests
                 Assert.Equal(2, (int)kept.activeTest.Value.VariantData["speed"]);
                 Loopback.Until(() => server.Events("ab_login").Count == 2);
                 StandIn.Pause();
-                ((IWDataStore)GameServices.GetDB()).SetLong("last_session_time_key", DateTime.UtcNow.AddMinutes(-6).ToFileTimeUtc());
+                GameServices.GetDB().SetLong("last_session_time_key", DateTime.UtcNow.AddMinutes(-6).ToFileTimeUtc());
                 StandIn.Resume();
                 Loopback.Until(() => server.Events("ab_login").Count == 3);
                 kept.Destroy();

@@ -9,7 +9,7 @@ using Xunit;
 
 namespace Game.Tests
 {
-    /// <summary>Jobs 9-12 and 16-18 through the host's game scene: challenges, daily challenges, skins, sharing, sound, back key.</summary>
+    /// <summary>The menu jobs, played through the host's game scene: challenges, daily challenges, skins, sharing, sound, back key.</summary>
     public class MenuJobsTests
     {
         [Fact]

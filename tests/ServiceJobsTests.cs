@@ -11,7 +11,7 @@ using Xunit;
 
 namespace Game.Tests
 {
-    /// <summary>Jobs 13-15 and 19-22 through the host's game scene: rewarded video, remove ads, game service, notifications, retention, analytics, ads.</summary>
+    /// <summary>The service jobs, played through the host's game scene: rewarded video, remove ads, game service, notifications, retention, analytics, ads.</summary>
     public class ServiceJobsTests
     {
         [Fact]

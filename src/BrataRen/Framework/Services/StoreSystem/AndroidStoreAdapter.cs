@@ -66,8 +66,7 @@ namespace BrataRen.Framework.Services.StoreSystem
 				});
 			var restoreCallback = new Action<GooglePurchase[]>(
 				(GooglePurchase[] purchases) => {
-					foreach (var pur in purchases){
-						var purchase = (GooglePurchase)pur;
+					foreach (var purchase in purchases){
 						Debug.Log("Restored product: " + purchase.productId);
 						if (config.GetProductWithID (purchase.productId) == null) { return; }
 						
